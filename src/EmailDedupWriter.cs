@@ -194,9 +194,9 @@ namespace DomainBasedEMailScraper
             lock (_failedWriteLock)
             {
                 // Failed targets use their own writer and are flushed line by line, so each one
-                // reaches disk at once.
+                // reaches disk at once; the reason follows the target after a tab.
                 var writer = GetWriter(ref _failedWriter, ref _failedWriterPath, failedPath);
-                writer.WriteLine(target);
+                writer.WriteLine(target + "\t" + reason);
                 writer.Flush();
             }
         }
@@ -252,9 +252,10 @@ namespace DomainBasedEMailScraper
             // leaves two output writers open.
             CloseWriter(ref writer, ref writerPath);
 
-            // Creates missing parent folders; when GetDirectoryName gives null, as for a root
-            // path, the application's base folder is used instead.
-            Directory.CreateDirectory(Path.GetDirectoryName(normalizedPath) ?? AppDomain.CurrentDomain.BaseDirectory);
+            // Creates missing parent folders; when GetDirectoryName gives null or an empty string,
+            // as for a root path or a bare file name, the application's base folder is used instead.
+            var directory = Path.GetDirectoryName(normalizedPath);
+            Directory.CreateDirectory(string.IsNullOrEmpty(directory) ? AppDomain.CurrentDomain.BaseDirectory : directory);
             // The true argument opens the file in append mode, so lines from earlier runs are kept
             // and new ones are added at the end.
             writer = new StreamWriter(normalizedPath, true, Encoding.UTF8);

@@ -67,14 +67,19 @@ namespace DomainBasedEMailScraper
         public static List<string> Extract(string html, string[] customExcludedKeywords)
         {
             var found = new List<string>();
-            // The at-sign test runs on the undecoded text, so a page whose only at-signs are
-            // written as &#64; or %40 returns an empty list.
-            if (string.IsNullOrWhiteSpace(html) || html.IndexOf("@", StringComparison.Ordinal) < 0)
+            if (string.IsNullOrWhiteSpace(html))
             {
                 return found;
             }
 
+            // The at-sign test runs on the decoded text, so a page whose only at-signs are written
+            // as &#64; or %40 is still scanned.
             var decoded = DecodeContent(html);
+            if (decoded.IndexOf("@", StringComparison.Ordinal) < 0)
+            {
+                return found;
+            }
+
             var mergedExcludedKeywords = MergeExcludedKeywords(customExcludedKeywords);
             // Removes repeats within this call only; repeats across pages are not checked here.
             var seenEmails = new HashSet<string>(StringComparer.OrdinalIgnoreCase);

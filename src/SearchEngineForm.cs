@@ -254,6 +254,7 @@ namespace DomainBasedEMailScraper
                 case "bing": return $"https://www.bing.com/search?q={enc}";
                 case "yahoo": return $"https://search.yahoo.com/search?p={enc}";
                 case "startpage": return $"https://www.startpage.com/sp/search?query={enc}";
+                case "sogou": return $"https://www.sogou.com/web?query={enc}";
                 default: return "about:blank";
             }
         }
@@ -782,7 +783,7 @@ namespace DomainBasedEMailScraper
         /// closing one. Entities are left undecoded. A missing marker, or null html through the
         /// caught exception, gives an empty string.
         /// </summary>
-        private string ExtractPageTitle(string html)
+        internal static string ExtractPageTitle(string html)
         {
             try
             {
