@@ -17,7 +17,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using DomainBasedEMailScraper;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -27,8 +26,8 @@ namespace DomainBasedEMailScraper.Tests
     internal static class MainWindow
     {
         /// <summary>
-        /// One UI thread for all tests: Mono's WinForms posts every await's continuation to the
-        /// first UI thread of the process, so a second one would never resume.
+        /// One UI thread for all tests, as the program has: under Mono, awaits on a second UI thread
+        /// of the process were seen never to resume.
         /// </summary>
         private static readonly Lazy<Control> UiThread = new Lazy<Control>(() =>
         {
