@@ -97,11 +97,11 @@ namespace DomainBasedEMailScraper
         /// <summary>
         /// A folder that cannot be written is logged, so neither Start nor closing fails on it.
         /// </summary>
-        private void SaveSettings()
+        private void SaveSettings(TaskConfigState state)
         {
             try
             {
-                _configStore.Save(ReadState());
+                _configStore.Save(state);
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
@@ -151,8 +151,8 @@ namespace DomainBasedEMailScraper
                 return;
             }
 
-            SaveSettings();
             TaskConfigState state = ReadState();
+            SaveSettings(state);
             ProxyInfo proxy;
             if (!ProxyInfo.TryParse(txtProxy.Text, radioProxySocks5.Checked ? ProxyType.Socks5 : ProxyType.Http, out proxy))
             {
@@ -260,10 +260,11 @@ namespace DomainBasedEMailScraper
             while (_searchForms.Count < threads)
             {
                 var form = new SearchEngineForm();
-                form.OnLog += message => OnUi(() => AppendLog(message));
-                form.OnEmailFound += (email, title, pageUrl) => OnUi(() => AddEmail(email, title, pageUrl));
-                form.SetUrlsFoundHandler(urls => OnUi(() => AddSites(urls)));
-                form.OnBrowsingStarted += () => OnUi(() => SetStatus("Searching..."));
+                // The forms raise their events from code awaited on this UI thread.
+                form.OnLog += AppendLog;
+                form.OnEmailFound += AddEmail;
+                form.SetUrlsFoundHandler(AddSites);
+                form.OnBrowsingStarted += () => SetStatus("Searching...");
                 _searchForms.Add(form);
             }
 
@@ -381,21 +382,6 @@ namespace DomainBasedEMailScraper
             }
         }
 
-        /// <summary>
-        /// Search forms raise their events on the UI thread; this keeps it so for any that do not.
-        /// </summary>
-        private void OnUi(Action action)
-        {
-            if (InvokeRequired)
-            {
-                BeginInvoke(action);
-            }
-            else
-            {
-                action();
-            }
-        }
-
         private void Log(string message)
         {
             AppendLog($"[{DateTime.Now:HH:mm:ss}] {message}");
@@ -430,7 +416,7 @@ namespace DomainBasedEMailScraper
             }
 
             _stopRequested = true;
-            SaveSettings();
+            SaveSettings(ReadState());
             ReleaseSearchForms();
             if (_saveOptions != null)
             {
