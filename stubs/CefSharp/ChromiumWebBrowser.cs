@@ -120,14 +120,9 @@ namespace CefSharp.WinForms
         public Task<string> GetSourceAsync()
         {
             string error = _loadError;
-            if (error != null)
-            {
-                var failed = new TaskCompletionSource<string>();
-                failed.SetException(new WebException("Load of " + Address + " failed: " + error));
-                return failed.Task;
-            }
-
-            return Task.FromResult(_source);
+            return error == null
+                ? Task.FromResult(_source)
+                : Task.FromException<string>(new WebException("Load of " + Address + " failed: " + error));
         }
 
         public Task<JavascriptResponse> EvaluateScriptAsync(string script)
