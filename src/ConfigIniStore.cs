@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace DomainBasedEMailScraper
 {
@@ -288,8 +289,8 @@ namespace DomainBasedEMailScraper
         private static string EncodeValue(string value)
         {
             // Null is saved as an empty string; two lines a and b joined by CR LF are saved as
-            // a\r\nb with literal backslashes.
-            return (value ?? string.Empty).Replace("\r", "\\r").Replace("\n", "\\n");
+            // a\r\nb with literal backslashes, and a backslash of the text is saved doubled.
+            return (value ?? string.Empty).Replace("\\", "\\\\").Replace("\r", "\\r").Replace("\n", "\\n");
         }
 
         /// <summary>
@@ -299,8 +300,10 @@ namespace DomainBasedEMailScraper
         /// <returns>解码结果。</returns>
         private static string DecodeValue(string value)
         {
-            // Reverses EncodeValue, and runs on every value in the section, not just KeywordsText.
-            return (value ?? string.Empty).Replace("\\r", "\r").Replace("\\n", "\n");
+            // Reverses EncodeValue in one pass, so a doubled backslash followed by n stays a
+            // backslash and an n; it runs on every value in the section, not just KeywordsText.
+            return Regex.Replace(value ?? string.Empty, @"\\([\\rn])",
+                match => match.Groups[1].Value == "r" ? "\r" : match.Groups[1].Value == "n" ? "\n" : "\\");
         }
 
         /// <summary>

@@ -43,13 +43,13 @@ namespace DomainBasedEMailScraper
             ".jpg", ".jpeg", ".jpe", ".jfif", ".pjpeg", ".pjp", ".png", ".apng", ".gif", ".bmp", ".dib",
             ".svg", ".svgz", ".webp", ".avif", ".ico", ".cur", ".tif", ".tiff", ".heic", ".heif",
             ".css", ".scss", ".sass", ".less", ".js", ".mjs", ".map", ".json", ".xml", ".xsl", ".rss", ".atom",
-            ".html", ".htm", ".shtml", ".xhtml", ".txt", ".text", ".csv", ".tsv", ".md", ".markdown",
-            ".php", ".asp", ".aspx", ".jsp", ".jspx", ".cgi", ".pl",
+            ".html", ".htm", ".shtml", ".xhtml", ".txt", ".text", ".csv", ".tsv", ".markdown",
+            ".php", ".asp", ".aspx", ".jsp", ".jspx", ".cgi",
             ".woff", ".woff2", ".ttf", ".otf", ".eot", ".fon",
             ".mp4", ".m4v", ".webm", ".ogv", ".mov", ".avi", ".wmv", ".flv", ".mkv", ".mpeg", ".mpg",
             ".mp3", ".m4a", ".aac", ".wav", ".ogg", ".oga", ".opus", ".flac", ".mid", ".midi",
             ".pdf", ".doc", ".docx", ".xls", ".xlsx", ".ppt", ".pptx", ".odt", ".ods", ".odp",
-            ".zip", ".rar", ".7z", ".gz", ".gzip", ".tar", ".tgz", ".bz2", ".xz", ".br",
+            ".zip", ".rar", ".7z", ".gz", ".gzip", ".tar", ".tgz", ".bz2", ".xz",
             ".exe", ".dll", ".bin", ".dat", ".wasm", ".swf"
         };
 

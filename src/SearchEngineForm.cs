@@ -354,7 +354,7 @@ namespace DomainBasedEMailScraper
             switch (engine.ToLower())
             {
                 case "duckduckgo":
-                    return @"(function(){var n=document.querySelector('input[value=""Next""]');if(!n)return false;n.closest('form')?.submit()||n.click();return true;})();";
+                    return @"(function(){var n=document.querySelector('input[value=""Next""]');if(!n)return false;var f=n.closest('form');if(f)f.submit();else n.click();return true;})();";
                 case "google":
                 case "google it":
                 case "google br":
@@ -364,7 +364,7 @@ namespace DomainBasedEMailScraper
                 case "yahoo":
                     return $"(function(){{var n=document.querySelector('a.next');if(!n)return false;n.click();return true;}})();";
                 case "startpage":
-                    return $"(function(){{var b=Array.from(document.querySelectorAll('button[data-testid=\"pagination-button\"]')).find(x=>x.textContent.trim()==='{page}');if(!b)return false;b.closest('form')?.submit()||b.click();return true;}})();";
+                    return $"(function(){{var b=Array.from(document.querySelectorAll('button[data-testid=\"pagination-button\"]')).find(x=>x.textContent.trim()==='{page}');if(!b)return false;var f=b.closest('form');if(f)f.submit();else b.click();return true;}})();";
                 default: return "false";
             }
         }
@@ -389,9 +389,10 @@ namespace DomainBasedEMailScraper
             try
             {
                 PerfLog($"[PERF] Before _browser.Load at {perf.ElapsedMilliseconds} ms | {url}");
+                string previousAddress = _browser.Address;
                 _browser.Load(url);
                 PerfLog($"[PERF] After _browser.Load at {perf.ElapsedMilliseconds} ms");
-                bool loaded = await WaitForBrowserLoadOrReady(tcs.Task, 12000, perf);
+                bool loaded = await WaitForBrowserLoadOrReady(tcs.Task, 12000, perf, previousAddress);
                 PerfLog($"[PERF] WaitForBrowserLoadOrReady returned {loaded} at {perf.ElapsedMilliseconds} ms");
             }
             finally
@@ -403,10 +404,10 @@ namespace DomainBasedEMailScraper
         /// <summary>
         /// Checks three signals every 100 ms and treats the load as done on the first one seen: the
         /// LoadingStateChanged task completes; IsLoading goes from true back to false; or, while
-        /// loading has never been observed, Address turns to something other than about:blank. It
-        /// returns false on timeout or cancellation.
+        /// loading has never been observed, Address turns to something other than about:blank and
+        /// the page shown before the load. It returns false on timeout or cancellation.
         /// </summary>
-        private async Task<bool> WaitForBrowserLoadOrReady(Task loadTask, int timeoutMilliseconds, Stopwatch perf)
+        private async Task<bool> WaitForBrowserLoadOrReady(Task loadTask, int timeoutMilliseconds, Stopwatch perf, string previousAddress)
         {
             DateTime deadline = DateTime.Now.AddMilliseconds(timeoutMilliseconds);
             bool hasObservedLoading = false;
@@ -444,7 +445,8 @@ namespace DomainBasedEMailScraper
                     try
                     {
                         string address = _browser == null ? string.Empty : (_browser.Address ?? string.Empty);
-                        if (!string.IsNullOrWhiteSpace(address) && !address.Equals("about:blank", StringComparison.OrdinalIgnoreCase))
+                        if (!string.IsNullOrWhiteSpace(address) && !address.Equals("about:blank", StringComparison.OrdinalIgnoreCase)
+                            && !address.Equals(previousAddress, StringComparison.OrdinalIgnoreCase))
                         {
                             PerfLog($"[PERF] Browser address became ready at {perf.ElapsedMilliseconds} ms | {address}");
                             return true;
@@ -724,7 +726,8 @@ namespace DomainBasedEMailScraper
 
         /// <summary>
         /// Covers the engine hosts plus ad, analytics, social, CDN and standards hosts. Matching is
-        /// by substring, so one entry covers all of a name's subdomains and country variants.
+        /// by substring, so one entry covers all of a name's subdomains and country variants; the host
+        /// gets a leading dot first, so ".x.com" covers x.com and its subdomains but not box.com.
         /// </summary>
         private bool IsIgnoredHost(string host)
         {
@@ -733,7 +736,7 @@ namespace DomainBasedEMailScraper
                 "google.", "gstatic.", "googleusercontent.", "googleapis.",
                 "bing.", "yahoo.", "duckduckgo.", "baidu.", "startpage.",
                 "doubleclick.", "googletagmanager.", "google-analytics.",
-                "facebook.", "fbcdn.", "twitter.", "x.com", "linkedin.",
+                "facebook.", "fbcdn.", "twitter.", ".x.com", "linkedin.",
                 "youtube.", "ytimg.", "instagram.", "tiktok.",
                 "cloudflare.", "cloudfront.", "akamai", "bootstrapcdn.",
                 "schema.org", "w3.org"
@@ -741,7 +744,7 @@ namespace DomainBasedEMailScraper
 
             foreach (string ignoredPart in ignoredParts)
             {
-                if (host.Contains(ignoredPart))
+                if (("." + host).Contains(ignoredPart))
                 {
                     return true;
                 }

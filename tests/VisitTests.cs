@@ -36,7 +36,7 @@ namespace DomainBasedEMailScraper.Tests
             {
                 case "/one": return "<html><head><title>One</title></head><body>sales@one.example, again SALES@one.example</body></html>";
                 case "/two": return "<html><head><title>Two</title></head><body>info&#64;two.example</body></html>";
-                case "/three": return "<html><body>office@three.example</body></html>";
+                case "/three": return "<html><body>office@three.example, biuro@three.pl</body></html>";
                 default: return null;
             }
         }
@@ -66,7 +66,7 @@ namespace DomainBasedEMailScraper.Tests
                 await form.StartRunAsync();
 
                 var rows = form.listViewEmails.Items.Cast<ListViewItem>().Select(x => x.Text + " | " + x.SubItems[1].Text + " | " + x.SubItems[2].Text);
-                Assert.Equal(new[] { "info@two.example | Two | http://" + site + "/two", "office@three.example |  | http://localhost:" + _server.Port + "/three", "sales@one.example | One | http://" + site + "/one" }, rows.OrderBy(x => x));
+                Assert.Equal(new[] { "biuro@three.pl |  | http://localhost:" + _server.Port + "/three", "info@two.example | Two | http://" + site + "/two", "office@three.example |  | http://localhost:" + _server.Port + "/three", "sales@one.example | One | http://" + site + "/one" }, rows.OrderBy(x => x));
                 Assert.Equal(1, _server.Served.Count(x => x.EndsWith("/one")));
                 string failed = File.ReadAllText(Path.Combine(_workFolder, "failed_targets.txt"));
                 Assert.StartsWith("https://127.0.0.1:" + deadPort + "/\t", failed);
