@@ -154,7 +154,7 @@ namespace DomainBasedEMailScraper
             TaskConfigState state = ReadState();
             SaveSettings(state);
             ProxyInfo proxy;
-            if (!ProxyInfo.TryParse(txtProxy.Text, radioProxySocks5.Checked ? ProxyType.Socks5 : ProxyType.Http, out proxy))
+            if (!ProxyInfo.TryParse(txtProxy.Text, state.RadioProxyHttp ? ProxyType.Http : ProxyType.Socks5, out proxy))
             {
                 Log("The proxy \"" + txtProxy.Text.Trim() + "\" does not parse: use host:port or user:password@host:port.");
                 return;
@@ -170,7 +170,7 @@ namespace DomainBasedEMailScraper
                 return;
             }
 
-            int threads = (int)numMaxThreads.Value;
+            int threads = state.MaxThreads;
             _isRunning = true;
             _stopRequested = false;
             btnStart.Enabled = false;
@@ -186,7 +186,7 @@ namespace DomainBasedEMailScraper
             {
                 if (searches.Count > 0)
                 {
-                    await RunSearchesAsync(searches, proxy, threads, (int)numMaxPage.Value);
+                    await RunSearchesAsync(searches, proxy, threads, state.MaxPage);
                 }
 
                 if (!state.RadioGetOnlyList)
