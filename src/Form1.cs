@@ -170,7 +170,6 @@ namespace DomainBasedEMailScraper
                 return;
             }
 
-            int threads = state.MaxThreads;
             _isRunning = true;
             _stopRequested = false;
             btnStart.Enabled = false;
@@ -179,14 +178,14 @@ namespace DomainBasedEMailScraper
             listViewEmails.Items.Clear();
             listBoxSites.Items.Clear();
             _saveOptions = state.ChkSaveToFile
-                ? new ScrapeOptions { OutputFilePath = state.OutputFilePath, BufferedWrite = threads > 1 }
+                ? new ScrapeOptions { OutputFilePath = state.OutputFilePath, BufferedWrite = state.MaxThreads > 1 }
                 : null;
             SetStatus("Running...");
             try
             {
                 if (searches.Count > 0)
                 {
-                    await RunSearchesAsync(searches, proxy, threads, state.MaxPage);
+                    await RunSearchesAsync(searches, proxy, state.MaxThreads, state.MaxPage);
                 }
 
                 if (!state.RadioGetOnlyList)
@@ -200,7 +199,7 @@ namespace DomainBasedEMailScraper
                         .Concat(targets)
                         .Where(url => url != null)
                         .Distinct(StringComparer.OrdinalIgnoreCase));
-                    await RunQueueAsync(visits, threads, (slot, url) => VisitAsync(url, failedPath));
+                    await RunQueueAsync(visits, state.MaxThreads, (slot, url) => VisitAsync(url, failedPath));
                 }
             }
             finally
