@@ -274,7 +274,7 @@ namespace DomainBasedEMailScraper
             try
             {
                 if (_isCancelled) return;
-                Log($"Loading page 1");
+                Log("Loading page 1");
                 PerfLog($"[PERF] Before LoadAndWait page 1 at {perf.ElapsedMilliseconds} ms");
                 await LoadAndWait(firstUrl);
                 PerfLog($"[PERF] After LoadAndWait page 1 at {perf.ElapsedMilliseconds} ms");
