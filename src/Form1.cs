@@ -112,18 +112,18 @@ namespace DomainBasedEMailScraper
         /// <summary>
         /// The engine names that SearchEngineForm.BuildSearchUrl reads, in the boxes' order.
         /// </summary>
-        private List<string> GetCheckedEngines()
+        private List<string> GetCheckedEngines(TaskConfigState state)
         {
             var engines = new List<string>();
-            if (chkSearchBaidu.Checked) engines.Add("baidu");
-            if (chkSearchDuckDuckGo.Checked) engines.Add("duckduckgo");
-            if (chkSearchGoogle.Checked) engines.Add("google");
-            if (chkSearchBing.Checked) engines.Add("bing");
-            if (chkSearchYahoo.Checked) engines.Add("yahoo");
-            if (chkSearchGoogleIt.Checked) engines.Add("google it");
-            if (chkSearchGoogleBr.Checked) engines.Add("google br");
-            if (chkSearchSogou.Checked) engines.Add("sogou");
-            if (chkSearchStartPage.Checked) engines.Add("startpage");
+            if (state.ChkSearchBaidu) engines.Add("baidu");
+            if (state.ChkSearchDuckDuckGo) engines.Add("duckduckgo");
+            if (state.ChkSearchGoogle) engines.Add("google");
+            if (state.ChkSearchBing) engines.Add("bing");
+            if (state.ChkSearchYahoo) engines.Add("yahoo");
+            if (state.ChkSearchGoogleIt) engines.Add("google it");
+            if (state.ChkSearchGoogleBr) engines.Add("google br");
+            if (state.ChkSearchSogou) engines.Add("sogou");
+            if (state.ChkSearchStartPage) engines.Add("startpage");
             return engines;
         }
 
@@ -160,7 +160,7 @@ namespace DomainBasedEMailScraper
                 return;
             }
 
-            List<string> engines = GetCheckedEngines();
+            List<string> engines = GetCheckedEngines(state);
             var searches = new Queue<string[]>(TargetParser.ParseTargets(state.KeywordsText)
                 .SelectMany(keyword => engines.Select(engine => new[] { engine, keyword })));
             List<string> targets = state.RadioGetOnlyList ? new List<string>() : ReadTargets(state.InputFilePath);
